@@ -9,7 +9,7 @@ using System.Collections.Generic;
 public class NotificationManager : SMonoBehaviour<NotificationManager> {
     private static AndroidJavaObject m_plugin;
     private static GameObject m_instance;
-    public int[] h;
+    public int[] weaponNum;
     public double _prod;
     public double _sumprod;
     public double _maxprod;
@@ -52,9 +52,9 @@ public class NotificationManager : SMonoBehaviour<NotificationManager> {
             background_interval = double.Parse(split_text[0]);
             string[] lists = split_text[1].Split('|');
             for(int i=0; i<lists.Length; ++i){
-                // Writes into h by index, so h must already hold at least as many slots as the
-                // reply lists.
-                h[i] = int.Parse(lists[i]);
+                // Writes into weaponNum by index, so weaponNum must already hold at least as many
+                // slots as the reply lists.
+                weaponNum[i] = int.Parse(lists[i]);
             }
             // Round-tripping through "N1" keeps one decimal place, e.g. 12.345 becomes 12.3; "N1"
             // adds group separators, so values of 1000 or more format as "1,234.5" before parsing

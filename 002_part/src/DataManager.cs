@@ -862,7 +862,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 			{
 				Debug.Log("アプリが落ちていたので時間差でデータを再現します");
 				//時間差の計算をする
-				yield return StartCoroutine(BackGroundManager.Instance.OnBackGroundCalc(null,0,0,0,0));
+				yield return StartCoroutine(BackGroundManager.Instance.OnBackGroundCalc(null,0,0,0,0,null,false));
 			}
 			else
 			{
@@ -916,7 +916,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 
 		if(energy <= 0)ReStart();
 
-		if(isDead)return;
+		if(isDead){isDead = false;return;}//転生したフレームだけ生産を止める
 
 		timer += Time.deltaTime;
 

@@ -131,6 +131,7 @@ public class ShareBoost : MonoBehaviour
 				Intent.Share(text, url, Application.persistentDataPath + "/Img/" + SMonoBehaviour<PopupInit>.Instance.path, Server.GetBind("facebook_url"), "line://msg/image/" + Application.persistentDataPath + "/Img/" + SMonoBehaviour<PopupInit>.Instance.path);
 			}
 		}
+		this.Invoke("DelayPresent", delayPresentTime);
 		SM.PlaySE(1);
 	}
 
