@@ -10,11 +10,21 @@ namespace com.brarador.androidnotification
 	/// </summary>
 	public class BraradorNotification
 	{
+		/// <summary>
+		/// The service running on this device, and when it was started (the device's clock).
+		/// </summary>
+		public static BraradorNotification service;
+		public DateTime start = DateTime.UtcNow;
+
 		int[] have = new int[0];
 		double maxprod, speed, prod;
 		float energy, damage;
 		bool isTwoParamater;
-		DateTime start = DateTime.UtcNow;
+
+		public BraradorNotification()
+		{
+			service = this;
+		}
 
 		public void startService(int[] have, int interval, double maxprod, double speed, double prod, float energy, float damage, bool isTwoParamater, string[] enemyInfo, string[] message)
 		{
