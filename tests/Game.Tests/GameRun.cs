@@ -17,6 +17,7 @@ using Xunit;
 public static class GameRun
 {
 	static GameServer.GameServer server;
+	static string port;
 
 	public static DataManager DM => DataManager.Instance;
 
@@ -30,12 +31,14 @@ public static class GameRun
 		{
 			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			server = StartServer(GameServer.GameServer.FindDataDir());
+			port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
 		}
+		Environment.SetEnvironmentVariable("GAME_SERVER_PORT", port);
 		EngineHost.Reset();
 		UnityEngine.Random.InitState(1);
 		Application.persistentDataPath = dataPath ?? Directory.CreateTempSubdirectory("game").FullName;
 		WeaponButton.isFirstBuy = App.isPostBoost = Global.isAnnotation = false;
-		Global.interstitial_cnt = 0;
+		Global.interstitial_cnt = User.chip = 0;
 		Scene.Build();
 		Until(() => DM.isLoadedAll && SceneCreator.Instance.nowScene != null && AdManager.ins.OnShowTotalProdInter != null);
 		if(explained) Until(() => ExplainManager.Instance.isExplained[0] || Submit("バックグラウンド"));
