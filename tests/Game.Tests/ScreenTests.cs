@@ -1,0 +1,142 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static GameRun;
+
+/// <summary>
+/// Jobs 11 to 14: screens, sprites, sound, indicator and title.
+/// </summary>
+public class ScreenTests
+{
+	[Fact]
+	public void ScreensAreBuiltFromTheListCachedReactivatedAndDestroyed()
+	{
+		Start();
+		Run(1.1f);
+		SceneCreator creator = SceneCreator.Instance;
+		GameObject prod = creator.nowScene;
+		Assert.Equal("ProdScene", prod.name);
+		Assert.Equal(1, Global.interstitial_cnt);
+		Assert.NotNull(prod.transform.Find("Field").Find("Enemy"));
+		Assert.Equal(2, prod.transform.childCount);
+		Transform common = GameObject.Find("CommonScene").transform;
+		Assert.Equal(new[] { "Header", "Footer" }, common.Cast<Transform>().Select(t => t.name));
+		Assert.Equal(2, common.Find("Footer").childCount);
+		Assert.Null(GameObject.Find("HierarchyList"));
+		Assert.False(Indicator.instance.isUse);
+
+		creator.CreateDirectories("PurchaseScene", 1);
+		GameObject purchase = creator.nowScene;
+		Assert.False(prod.activeSelf);
+		Assert.NotNull(purchase.transform.Find("Share").Find("ShareBoard"));
+		creator.CreateDirectories("ProdScene", 1);
+		Assert.Same(prod, creator.nowScene);
+		Assert.True(prod.activeSelf);
+		Assert.False(purchase.activeSelf);
+		Assert.Equal(0, Global.interstitial_cnt);
+		Assert.Equal("trans_inter", AdManager.ins.interstitial_type);
+
+		creator.CreateDirectories("PurchaseScene", 2);
+		Assert.Same(purchase, creator.nowScene);
+		Run(0.05f);
+		Assert.True(prod == null);
+		Assert.Single(GameObject.Find("CommonScene").transform.Cast<Transform>(), t => t.name == "Footer");
+	}
+
+	[Fact]
+	public void SpritesComeFromTheHierarchyPathWithTheirCollider()
+	{
+		Start();
+		byte[] png = new byte[24];
+		new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }.CopyTo(png, 0);
+		png[19] = 4;
+		png[23] = 2;
+		Directory.CreateDirectory(Application.persistentDataPath + "/Img/ProdScene/Field");
+		File.WriteAllBytes(Application.persistentDataPath + "/Img/ProdScene/Field/Slime.png", png);
+
+		Transform field = SceneCreator.Instance.nowScene.transform.Find("Field");
+		SpriteSetting slime = Sprite("Slime", field);
+		SpriteSetting icon = Sprite("Icon", slime.transform);
+		SpriteSetting popup = Sprite("Close", new GameObject("Popup").transform);
+		Run(0.2f);
+
+		Assert.Equal("ProdScene/Field/Slime.png", slime.path);
+		Assert.Equal(4, slime.GetComponent<SpriteRenderer>().sprite.texture.width);
+		Assert.Equal(new Vector2(4, 2), slime.GetComponent<BoxCollider2D>().size);
+		Assert.Equal("ProdScene/Field/Slime/Icon.png", icon.path);
+		Assert.Equal(2, icon.GetComponent<SpriteRenderer>().sprite.texture.height);
+		Assert.Equal("CommonScene/Popup/Close.png", popup.path);
+		Assert.Null(popup.GetComponent<SpriteRenderer>().sprite);
+	}
+
+	static SpriteSetting Sprite(string name, Transform parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.AddComponent<SpriteRenderer>();
+		return go.AddComponent<SpriteSetting>();
+	}
+
+	[Fact]
+	public void SoundPlaysOnSixteenChannelsWithVolumeAndMute()
+	{
+		Start();
+		SoundManager sound = SoundManager.Instance;
+		AudioSource[] sources = sound.gameObject.GetComponents<AudioSource>();
+		for(int i = 0; i < 17; i++) sound.PlaySE(1);
+		for(int i = 0; i < 3; i++) sound.PlayVoice(0);
+		sound.PlayBGM(1);
+		sound.PlayBGM(5);
+		Assert.Equal(1 + 16 + 3, sources.Count(s => s.isPlaying));
+		Assert.Same(sound.BGM[1], sources[0].clip);
+
+		sound.volume.Mute = true;
+		sound.volume.SE = 0.3f;
+		Run(0.05f);
+		Assert.All(sources, s => Assert.True(s.mute));
+		Assert.Equal(0.3f, sources[1].volume);
+		Assert.Equal(1f, sources[17].volume);
+		Run(1.1f);
+		Assert.Equal(1, sources.Count(s => s.isPlaying));
+		sound.StopBGM();
+		Assert.Null(sources[0].clip);
+	}
+
+	[Fact]
+	public void TheIndicatorAnimatesWhileShownAndHidesByItself()
+	{
+		Start();
+		Transform indicator = Indicator.instance.transform;
+		SpriteRenderer spinner = indicator.Find("Indicator").GetComponent<SpriteRenderer>();
+		FilterManager.Instance.ShowIndicator(2f);
+		Sprite[] frames = new Sprite[8];
+		for(int i = 0; i < 8; i++)
+		{
+			Run(0.15f);
+			frames[i] = spinner.sprite;
+		}
+		Assert.True(spinner.enabled);
+		Assert.True(indicator.Find("IndicatorBG").GetComponent<Collider2D>().enabled);
+		Assert.True(frames.Distinct().Count() >= 6);
+		Run(1f);
+		Assert.False(spinner.enabled);
+		Assert.False(indicator.Find("IndicatorBG").GetComponent<Collider2D>().enabled);
+	}
+
+	[Fact]
+	public void TablesThatCantLoadShowTheNetworkErrorAndTheTitleStillLeaves()
+	{
+		string dir = Directory.CreateTempSubdirectory("server").FullName;
+		File.Copy(GameServer.GameServer.FindDataDir() + "/bind.csv", dir + "/bind.csv");
+		EngineHost.Reset();
+		GameServer.GameServer server = StartServer(dir);
+		Application.persistentDataPath = Directory.CreateTempSubdirectory("game").FullName;
+		Scene.Build();
+		Until(() => Submit("接続エラー"));
+		Assert.Null(DM.tableProd);
+		Run(2.1f);
+		Assert.Null(GameObject.Find("TitleScreen"));
+		server.Stop();
+	}
+}
