@@ -125,8 +125,14 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void TablesThatCantLoadShowTheNetworkErrorAndTheTitleStillLeaves()
+	public void AServerThatCantBeReachedOrTablesThatCantLoadShowTheNetworkError()
 	{
+		EngineHost.Reset();
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_PORT", "1");
+		Scene.Build();
+		Until(() => Submit("接続エラー"));
+		Assert.False(ServerManager.instance.isServerInited);
+
 		string dir = Directory.CreateTempSubdirectory("server").FullName;
 		File.Copy(GameServer.GameServer.FindDataDir() + "/bind.csv", dir + "/bind.csv");
 		EngineHost.Reset();
