@@ -42,11 +42,6 @@ public static class Scene
 		popup.gameObject.AddComponent<SpriteRenderer>();
 		Add<LinkTwitterBoost>("TwitterLink", popup.gameObject);
 
-		GameObject shareIcon = Add<SpriteRenderer>("ShareIcon").gameObject;
-		shareIcon.AddComponent<ShareBoost>().Text = Add<TextMesh>("Text", shareIcon).gameObject;
-		GameObject reviewIcon = Add<SpriteRenderer>("ReviewIcon").gameObject;
-		reviewIcon.AddComponent<ReviewBoost>().Text = Add<TextMesh>("Text", reviewIcon).gameObject;
-		Add<CaptureScreenShotManager>("CaptureButton").CSButton = shareIcon;
 		Add<CARewardManager>("CARewardManager").Obj_BackApp = new GameObject("BackApp");
 		Add<WeaponButton>("WeaponButton").weaponKey = "weapon1";
 		Add<SpriteRenderer>("TitleScreen").gameObject.AddComponent<TitleScreen>();
@@ -56,7 +51,8 @@ public static class Scene
 	}
 
 	/// <summary>
-	/// Runs one frame; the first screen is built once the server's binds are in.
+	/// Runs one frame; the first screen and the objects whose Start reads binds are made once the server's
+	/// binds are in.
 	/// </summary>
 	public static void Frame(float deltaTime)
 	{
@@ -65,6 +61,11 @@ public static class Scene
 		{
 			isScreenBuilt = true;
 			SceneCreator.Instance.CreateDirectories("ProdScene");
+			GameObject shareIcon = Add<SpriteRenderer>("ShareIcon").gameObject;
+			shareIcon.AddComponent<ShareBoost>().Text = Add<TextMesh>("Text", shareIcon).gameObject;
+			GameObject reviewIcon = Add<SpriteRenderer>("ReviewIcon").gameObject;
+			reviewIcon.AddComponent<ReviewBoost>().Text = Add<TextMesh>("Text", reviewIcon).gameObject;
+			Add<CaptureScreenShotManager>("CaptureButton").CSButton = shareIcon;
 		}
 	}
 

@@ -59,7 +59,11 @@ public class BoxCollider2D : Collider2D
     }
 }
 
-public class TextMesh : Component { public string text; }
+public class TextMesh : Component
+{
+    public string text;
+    public Color color = Color.white;
+}
 
 public class TextAsset : Object
 {

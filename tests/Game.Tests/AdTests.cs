@@ -83,7 +83,7 @@ public class AdTests
 		Assert.Equal("total_prod_inter", AdManager.ins.interstitial_type);
 		Assert.Null(GameObject.Find("DamageTemplate"));
 		AD_AdMob.ins.Close();
-		Assert.NotNull(GameObject.Find("DamageTemplate"));
+		Assert.Equal("500Powerを突破！", GameObject.Find("DamageTemplate").GetComponent<TextMesh>().text);
 
 		DM.SetAddProd(1000);
 		Run(1.1f);

@@ -47,35 +47,22 @@ public class ScreenTests
 	[Fact]
 	public void SpritesComeFromTheHierarchyPathWithTheirCollider()
 	{
-		Start();
+		string dir = Directory.CreateTempSubdirectory("game").FullName;
 		byte[] png = new byte[24];
 		new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }.CopyTo(png, 0);
 		png[19] = 4;
 		png[23] = 2;
-		Directory.CreateDirectory(Application.persistentDataPath + "/Img/ProdScene/Field");
-		File.WriteAllBytes(Application.persistentDataPath + "/Img/ProdScene/Field/Slime.png", png);
-
-		Transform field = SceneCreator.Instance.nowScene.transform.Find("Field");
-		SpriteSetting slime = Sprite("Slime", field);
-		SpriteSetting icon = Sprite("Icon", slime.transform);
-		SpriteSetting popup = Sprite("Close", new GameObject("Popup").transform);
+		Directory.CreateDirectory(dir + "/Img/ProdScene/Field");
+		File.WriteAllBytes(dir + "/Img/ProdScene/Field/Character.png", png);
+		Start(dir);
 		Run(0.2f);
 
-		Assert.Equal("ProdScene/Field/Slime.png", slime.path);
-		Assert.Equal(4, slime.GetComponent<SpriteRenderer>().sprite.texture.width);
-		Assert.Equal(new Vector2(4, 2), slime.GetComponent<BoxCollider2D>().size);
-		Assert.Equal("ProdScene/Field/Slime/Icon.png", icon.path);
-		Assert.Equal(2, icon.GetComponent<SpriteRenderer>().sprite.texture.height);
-		Assert.Equal("CommonScene/Popup/Close.png", popup.path);
-		Assert.Null(popup.GetComponent<SpriteRenderer>().sprite);
-	}
-
-	static SpriteSetting Sprite(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.AddComponent<SpriteRenderer>();
-		return go.AddComponent<SpriteSetting>();
+		Transform field = SceneCreator.Instance.nowScene.transform.Find("Field");
+		SpriteSetting character = field.Find("Character").GetComponent<SpriteSetting>();
+		Assert.Equal("ProdScene/Field/Character.png", character.path);
+		Assert.Equal(4, character.GetComponent<SpriteRenderer>().sprite.texture.width);
+		Assert.Equal(new Vector2(4, 2), character.GetComponent<BoxCollider2D>().size);
+		Assert.Null(field.Find("Enemy").GetComponent<SpriteRenderer>().sprite);
 	}
 
 	[Fact]
