@@ -74,12 +74,15 @@ public class CARewardManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reports "car" as 0 to the server. Unity treats the destroyed view as null, so OnOpen can
-	/// open a new one.
+	/// Reports "car" as 0 to the server and resumes the banners paused in OnOpen. Unity treats the
+	/// destroyed view as null, so OnOpen can open a new one.
 	/// </summary>
 	public void OnClose(){
 		ServerManager.instance.ChipAPI ("car", 0, (bool res) => {
 		});
+		if(AdManager.ins!=null)	{
+			AdManager.ins.ResumeShowingBanner ();
+		}
 
 		Obj_BackApp.SetActive (false);
 		if(w != null){ 

@@ -48,7 +48,6 @@ public class Indicator : MonoBehaviour {
         }
 
         animeCnt = 0;
-        isUse = false;
     }
 
     // Update is called once per frame

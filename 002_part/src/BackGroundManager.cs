@@ -109,8 +109,8 @@ public class BackGroundManager : SMonoBehaviour<BackGroundManager>
 		NM.StartPause(false, NM.weaponNum, notification_interval, DM.maxprod, DM.Speed, DM.Prod, DM.energy, DM.damage, Global.isTwoParamater, null, null);//Stop
 		SM.isShowError = false;
 		yield return StartCoroutine(SM.GetNowTime());
-		// With no server time there is no trusted interval, so the catch-up falls back to the
-		// local estimate with flag false.
+		// With no server time the device's interval stands in for the server's, and the catch-up
+		// falls back to the local estimate with flag false.
 		if (SM.time != String.Empty && SM.time != null)
 		{
 			Debug.Log("Device: onResume: " + double.Parse(SM.time));
@@ -141,6 +141,8 @@ public class BackGroundManager : SMonoBehaviour<BackGroundManager>
 		}
 		else
 		{
+			DM.onResumeTime = DM.onPauseTime + NM.background_interval;
+			DM.OnAppTime = 0;
 			DM.isQuitBack = "false";
 			yield return StartCoroutine(OnBackGroundCalc(null, 0, 0, 0, 0, null, false));
 		}

@@ -848,6 +848,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 		yield return StartCoroutine(SM.Inited());
 		yield return StartCoroutine(SM.GetNowTime());
 		yield return StartCoroutine(LoadTable());//テーブル読み込み
+		if(tableProd == null)yield break;//テーブルが読めなかった
 
 		isLoadedAll = true;
 		//サーバーの時間がからではない
@@ -1019,7 +1020,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 						Global.isAnnotation = true;
 					}
 				}
-				if(status == 4 && autoprodNum[item.Key] > 0)
+				if(status == 4 && autoprodNum[item.Key.Substring(0,item.Key.Length - 3)] > 0)
 				{
 					status = 0;//3-4 --> 3-0
 					itemStatus[item.Key] = 0;

@@ -80,12 +80,11 @@ public class SceneCreator : SMonoBehaviour<SceneCreator> {
 
 		// Indicator
 		FM = SMonoBehaviour<FilterManager>.Instance;
-		// The indicator stays up if the scene is already current, because that early return skips
-		// the HideIndicator call.
 		FM.ShowIndicator(10f);
 
 
 		if (nowScene != null && nowScene.name == scene) {
+			FM.HideIndicator();
 			return;
 		}
 
@@ -115,8 +114,10 @@ public class SceneCreator : SMonoBehaviour<SceneCreator> {
 		// destory old scene
 		if (mode == 0) {
 		} else if (mode == 2) {
-			// Mode 2 destroys the old scene but leaves any cache entry for it. That entry then
-			// points to a destroyed object.
+			// Mode 2 destroys the old scene and drops any cache entry for it.
+			if (oldScene != null) {
+				this.cache.Remove(oldScene.name);
+			}
 			Destroy(oldScene);
 		} else if (mode == 1 && oldScene != null) {
 			if (!this.cache.ContainsKey(oldScene.name)) {
@@ -179,7 +180,7 @@ public class SceneCreator : SMonoBehaviour<SceneCreator> {
 				var go = new GameObject();
 				go.transform.parent = parent.transform;
 				go.name = fi;
-				CreateDirectories_(fi, go, files_.ToArray(), dir + "/" + fi);
+				CreateDirectories_(fi, go, files_.ToArray(), relativePath + "/" + fi);
 			}
 		}
 	}

@@ -154,8 +154,9 @@ public class ShareBoost : MonoBehaviour
 		
 		if(chip > 0){
 			// No chips are added locally here, only through ChipAPI. CheckPoint_Share runs in the
-			// callback whatever the result.
+			// callback whatever the result; a failed grant removes the marker, so the reward can come again.
 			ServerManager.instance.ChipAPI("addchip", chip, (bool res) => {
+				if(!res) File.Delete(Application.persistentDataPath + "/" + Server.GetBind("is_share_file"));
 				ReviewManager.instance.CheckPoint_Share();
 			});
 		}

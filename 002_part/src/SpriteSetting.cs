@@ -67,8 +67,16 @@ public class SpriteSetting : SMonoBehaviour<SpriteSetting>
 
 				{
 
-					// Uses whatever path the parent holds at this moment. Parent "Title/Bg.png"
+					// Waits until the parent's Init has given it a path. Parent "Title/Bg.png"
 					// and child "Star" give "Title/Bg/Star.png".
+					while(transform.parent.GetComponent<SpriteSetting>().path == string.Empty)
+
+					{
+
+						yield return null;
+
+					}
+
 					path = transform.parent.GetComponent<SpriteSetting>().path;
 
 
@@ -123,7 +131,7 @@ public class SpriteSetting : SMonoBehaviour<SpriteSetting>
 
 					{
 
-						path += "ProdScene/" + transform.parent.gameObject.name + "/" + gameObject.name + ".png";
+						path = "ProdScene/" + transform.parent.gameObject.name + "/" + gameObject.name + ".png";
 
 					}
 

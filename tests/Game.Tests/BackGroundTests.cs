@@ -34,6 +34,15 @@ public class BackGroundTests
 		Assert.Equal(2, DM.weaponNum["weapon1"]);
 		Assert.Equal(100, DM.energy);
 		Assert.Equal("false", DM.isQuitBack);
+
+		DM.OnAppTime = 100;
+		EngineHost.SendPause(true);
+		BraradorNotification.service.start -= TimeSpan.FromSeconds(10);
+		prod = DM.Prod;
+		Environment.SetEnvironmentVariable("GAME_SERVER_PORT", "1");
+		EngineHost.SendPause(false);
+		Until(() => BackGroundManager.Instance.isCalced);
+		Assert.InRange(DM.Prod - prod, 0.5 * 4 * 10, 0.5 * 4 * 10 + 4);
 	}
 
 	[Fact]

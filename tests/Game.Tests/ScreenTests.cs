@@ -42,6 +42,18 @@ public class ScreenTests
 		Run(0.05f);
 		Assert.True(prod == null);
 		Assert.Single(GameObject.Find("CommonScene").transform.Cast<Transform>(), t => t.name == "Footer");
+		creator.CreateDirectories("ProdScene", 1);
+		Assert.NotSame(prod, creator.nowScene);
+		Assert.NotNull(creator.nowScene.transform.Find("Field").Find("Enemy"));
+
+		string res = Directory.CreateTempSubdirectory("res").FullName;
+		Directory.CreateDirectory(res + "/DeepScene/A/B");
+		File.WriteAllText(res + "/DeepScene/A/B/Leaf.prefab", "");
+		creator.dirList = new TextAsset("DeepScene/A\nDeepScene/A/B\nDeepScene/A/B/Leaf.prefab");
+		Resources.root = res;
+		try { creator.CreateDirectories("DeepScene", 1); }
+		finally { Resources.root = null; }
+		Assert.NotNull(creator.nowScene.transform.Find("A").Find("B").Find("Leaf"));
 	}
 
 	[Fact]
@@ -63,6 +75,16 @@ public class ScreenTests
 		Assert.Equal(4, character.GetComponent<SpriteRenderer>().sprite.texture.width);
 		Assert.Equal(new Vector2(4, 2), character.GetComponent<BoxCollider2D>().size);
 		Assert.Null(field.Find("Enemy").GetComponent<SpriteRenderer>().sprite);
+
+		GameObject star = new GameObject("Star");
+		star.AddComponent<SpriteRenderer>();
+		SpriteSetting child = star.AddComponent<SpriteSetting>();
+		GameObject title = new GameObject("Title");
+		title.AddComponent<SpriteRenderer>();
+		title.AddComponent<SpriteSetting>();
+		star.transform.parent = title.transform;
+		Run(0.1f);
+		Assert.Equal("Title/Star.png", child.path);
 	}
 
 	[Fact]
@@ -129,6 +151,7 @@ public class ScreenTests
 		Until(() => Submit("接続エラー"));
 		Assert.Null(DM.tableProd);
 		Run(2.1f);
+		Assert.False(DM.isLoadedAll);
 		Assert.Null(GameObject.Find("TitleScreen"));
 		server.Stop();
 	}

@@ -76,6 +76,11 @@ public class StartTests
 		Run(0.05f);
 		Assert.Equal(1, DM.itemStatus["prod1Lv2"]);
 		Assert.Equal(-1, DM.itemStatus["prod2Lv2"]);
+
+		DM.itemStatus["prod2Lv2"] = 4;
+		DM.autoprodNum["prod2"] = 1;
+		Run(0.05f);
+		Assert.Equal(0, DM.itemStatus["prod2Lv2"]);
 	}
 
 	[Fact]
