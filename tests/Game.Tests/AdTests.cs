@@ -7,7 +7,7 @@ using static GameRun;
 /// </summary>
 public class AdTests
 {
-	static int Banners()
+	internal static int Banners()
 	{
 		return (AD_AdMob.ins.isBanner ? 1 : 0) + (AD_AMoAdManager.ins.isBanner ? 1 : 0) + (AD_AMoAdManager.ins.isWebviewBanner ? 1 : 0);
 	}

@@ -45,7 +45,7 @@ public class ShareTests
 		CARewardManager.instance.OnClose();
 		Until(() => User.chip == 0 && web == null);
 		Assert.Null(GameObject.Find("BackApp"));
-		Assert.True(AD_AdMob.ins.isBanner || AD_AMoAdManager.ins.isBanner || AD_AMoAdManager.ins.isWebviewBanner);
+		Assert.Equal(1, AdTests.Banners());
 
 		CARewardManager.instance.OnOpen();
 		web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
