@@ -33,15 +33,10 @@ public class NotificationManager : SMonoBehaviour<NotificationManager> {
         if(status)
          {
             Debug.Log("Device: applicationWillResignActive or onPause");
-            double maxprod2 = maxprod;
-            double _cash_speed = speed;
-            double _cash_prod = prod;
-            float _cash_energy = energy;
-            float _cash_damage = damage;
             isSetBackParamater = false;
             foreach(string s in message) { Debug.Log(s); }
-            Debug.Log(String.Empty + maxprod2 + "," + _cash_speed + "," + _cash_prod + "," + _cash_energy + "," + _cash_damage);
-            m_plugin.Call("startService", have, interval, maxprod2, _cash_speed, _cash_prod, _cash_energy, _cash_damage, isTwoParamater, enemyInfo, message);
+            Debug.Log(String.Empty + maxprod + "," + speed + "," + prod + "," + energy + "," + damage);
+            m_plugin.Call("startService", have, interval, maxprod, speed, prod, energy, damage, isTwoParamater, enemyInfo, message);
         } else {
              Debug.Log("Device: applicationDidBecomeActive or onResume");
             // Reply is comma-separated: interval, pipe-separated counts, prod, sumprod, maxprod,
@@ -50,11 +45,11 @@ public class NotificationManager : SMonoBehaviour<NotificationManager> {
             Debug.Log("Device: msg: " + msg);
             string[] split_text = msg.Split(',');
             background_interval = double.Parse(split_text[0]);
-            string[] lists = split_text[1].Split('|');
-            for(int i=0; i<lists.Length; ++i){
+            string[] counts = split_text[1].Split('|');
+            for(int i=0; i<counts.Length; ++i){
                 // Writes into weaponNum by index, so weaponNum must already hold at least as many
                 // slots as the reply lists.
-                weaponNum[i] = int.Parse(lists[i]);
+                weaponNum[i] = int.Parse(counts[i]);
             }
             // Round-tripping through "N1" keeps one decimal place, e.g. 12.345 becomes 12.3; "N1"
             // adds group separators, so values of 1000 or more format as "1,234.5" before parsing
