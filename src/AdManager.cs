@@ -152,8 +152,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
         float rateInterChartBoost = 0.0f;
         float.TryParse(Server.GetBind(string.Format(INTER_RATE_KEY, User.languageFile, _interstitialType, "chartboost")), out rateInterChartBoost);
 
-        var rateInterApplovin = rateInterAdMob + rateInterAMoAd + rateInterAMoAdWebview + rateInterChartBoost;
-        float per = Random.Range(0, rateInterApplovin);
+        float per = Random.Range(0, rateInterAdMob + rateInterAMoAd + rateInterAMoAdWebview + rateInterChartBoost);
 
         // This hides banners and blocks another interstitial for one second. Update resumes the
         // banners when the timer runs out.
