@@ -70,10 +70,10 @@ public class SceneCreator : SMonoBehaviour<SceneCreator> {
 
 		Resources.UnloadUnusedAssets();
 
-		int interstitial_cache = 1;
+		int trans_interstitial_cnt = 1;
 		Global.interstitial_cnt++;
-		int.TryParse(SylaRiaFramework.Server.GetBind("trans_interstitial_cnt", 0), out interstitial_cache);
-		if (Global.interstitial_cnt >= interstitial_cache) {
+		int.TryParse(SylaRiaFramework.Server.GetBind("trans_interstitial_cnt", 0), out trans_interstitial_cnt);
+		if (Global.interstitial_cnt >= trans_interstitial_cnt) {
 			Global.interstitial_cnt = 0;
 			AdManager.ins.ShowInterstitial("trans_inter", null);
 		}
