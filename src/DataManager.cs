@@ -383,8 +383,8 @@ public class DataManager : SMonoBehaviour<DataManager>
 	{
 		var tmpProd = prod;
 		var tmpSum = sumprod;
-		var tmpTouch1 = touch;
-		var tmpTouch2 = touchSumProd;
+		var tmpTouch = touch;
+		var tmpTouchSum = touchSumProd;
 
 		sumprod += value;
 		if(sumprod < tmpSum)sumprod = tmpSum;
@@ -408,7 +408,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 		if(isTouch)
 		{
 			touch++;
-			if(touch < tmpTouch1)touch = tmpTouch1;
+			if(touch < tmpTouch)touch = tmpTouch;
 			ReviewManager.instance.CheckPoint_Tap(touch);
 
 			int i_cnt = 0;
@@ -419,7 +419,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 			}
 
 			touchSumProd += value;
-			if(touchSumProd < tmpTouch2)touchSumProd = tmpTouch2;
+			if(touchSumProd < tmpTouchSum)touchSumProd = tmpTouchSum;
 		}
 	}
 	/// <summary>
@@ -787,31 +787,30 @@ public class DataManager : SMonoBehaviour<DataManager>
 	/// <param name="con">Con.</param>
 	public Dictionary<string,string[]> GetParseCheckedCSV(string con,int skipline,int needCellLength)
 	{
-		int calcTmpInt = 0;
-		string[] calcTmpStr;
-		string[] splittedWbsConstitution = con.Split("\n"[0]); 
+		int skipped = 0;
+		string[] cells;
+		string[] lines = con.Split("\n"[0]); 
 		Dictionary<string,string[]> data = new Dictionary<string,string[]>();
 
-		foreach(string calcTmpStr2 in splittedWbsConstitution)
+		foreach(string line in lines)
 		{
-			if(calcTmpInt != skipline)
+			if(skipped != skipline)
 			{
-				calcTmpInt++;
+				skipped++;
 				continue;
 			}
 
-			if(calcTmpStr2 == string.Empty)continue;
+			if(line == string.Empty)continue;
 
-			calcTmpStr = calcTmpStr2.Split(","[0]);
-			if(calcTmpStr[0] == string.Empty || data.ContainsKey(calcTmpStr[0]))continue;
-			string calcTmpStr3 = string.Empty;
-			calcTmpStr3 = calcTmpStr2.Replace('\\',"\n"[0]);
-			int count = needCellLength - calcTmpStr.Length;
+			cells = line.Split(","[0]);
+			if(cells[0] == string.Empty || data.ContainsKey(cells[0]))continue;
+			string row = line.Replace('\\',"\n"[0]);
+			int count = needCellLength - cells.Length;
 			for(int cnt = 0 ; cnt < count ; cnt++)
 			{
-				calcTmpStr3 += ',';
+				row += ',';
 			}
-			data.Add(calcTmpStr[0],calcTmpStr3.Split(","[0]));
+			data.Add(cells[0],row.Split(","[0]));
 		}
 		return data;
 	}
@@ -822,9 +821,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 	/// <returns></returns>
 	public string Rep(string src)
 	{
-		string st = src;
-		st = st.Replace("%prod%",NumberUtility.FormatUnit(DataManager.Instance.sumprod,2,false));
-		return st;
+		return src.Replace("%prod%",NumberUtility.FormatUnit(DataManager.Instance.sumprod,2,false));
 	}
 
 	private void Awake()
@@ -882,11 +879,11 @@ public class DataManager : SMonoBehaviour<DataManager>
 		//すでに表示中だったら無視
 		if(SM.isShowError)return;
 		//ネットワークに接続する必要があります
-		string calcTmp01 = "接続エラー";
-		string calcTmp02 = string.Empty;
-		calcTmp02 += "このアプリはネットワークに接続する必要があります。\n";
-		calcTmp02 += "今一度ネットワーク環境をお確かめの上、アプリを再起動してください。";
-		DialogManager.instance.ShowSubmitDialog(calcTmp01,calcTmp02,b => { });
+		string calcTitle = "接続エラー";
+		string calcMessage = string.Empty;
+		calcMessage += "このアプリはネットワークに接続する必要があります。\n";
+		calcMessage += "今一度ネットワーク環境をお確かめの上、アプリを再起動してください。";
+		DialogManager.instance.ShowSubmitDialog(calcTitle,calcMessage,b => { });
 		SM.isShowError = true;
 	}
 	/// <summary>
