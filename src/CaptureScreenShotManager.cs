@@ -27,7 +27,7 @@ public class CaptureScreenShotManager : SMonoBehaviour<CaptureScreenShotManager>
     /// </summary>
     private IEnumerator AndroidCaptureScreenShot()
     {
-        Application.CaptureScreenshot("/Img/src.png");
+        Application.CaptureScreenshot("/Img/" + temporaryScreenshotFilename);
         // The screenshot is written at the end of the frame, so this yield lets it be taken before
         // the scan starts.
         yield return 0;
