@@ -64,14 +64,14 @@ public class BackGroundManager : SMonoBehaviour<BackGroundManager>
 			// The weapon counts are flattened in tableWeapon order. OnBackGroundCalc writes them
 			// back by position, so both loops must walk the same table.
 			NM.weaponNum = new int[DM.tableWeapon.Count];
-			int index2 = 0;
+			int weaponIndex = 0;
 			foreach (KeyValuePair<string, string[]> data in DM.tableWeapon)
 			{
-				NM.weaponNum[index2] = DM.weaponNum[data.Key];
-				Debug.Log("Device: weaponNum[" + index2 + "]: " + NM.weaponNum[index2]);
-				index2++;
+				NM.weaponNum[weaponIndex] = DM.weaponNum[data.Key];
+				Debug.Log("Device: weaponNum[" + weaponIndex + "]: " + NM.weaponNum[weaponIndex]);
+				weaponIndex++;
 			}			
-			string[] res = new string[7]{ DM.tableSomething["BackGroundMessage"][(int)BackGroundMessage.SHOTDOWN],
+			string[] messages = new string[7]{ DM.tableSomething["BackGroundMessage"][(int)BackGroundMessage.SHOTDOWN],
 				DM.tableSomething["BackGroundMessage"][(int)BackGroundMessage.LOST],
 				DM.tableSomething["BackGroundMessage"][(int)BackGroundMessage.ENEMY],
 				DM.tableSomething["BackGroundMessage"][(int)BackGroundMessage.ENCOUNTER],
@@ -81,7 +81,7 @@ public class BackGroundManager : SMonoBehaviour<BackGroundManager>
 			};
 
 			Debug.Log("Device: maxprod: " + DM.maxprod + ", speed: " + backgroundSpeed * DM.Speed + ", prod: " + DM.Prod + ", energy: " + DM.energy + ", damage: " + DM.damage);
-			NM.StartPause(true, NM.weaponNum, notification_interval, DM.maxprod, backgroundSpeed * DM.Speed, DM.Prod, DM.energy, DM.damage, Global.isTwoParamater, enemyInfo, res);
+			NM.StartPause(true, NM.weaponNum, notification_interval, DM.maxprod, backgroundSpeed * DM.Speed, DM.Prod, DM.energy, DM.damage, Global.isTwoParamater, enemyInfo, messages);
 			// Pause time is the last server resume time plus the seconds spent in the app since
 			// then. For example, 1000 + 300 gives 1300.
 			DM.onPauseTime = DM.onResumeTime + DM.OnAppTime;
@@ -178,11 +178,11 @@ public class BackGroundManager : SMonoBehaviour<BackGroundManager>
 			DM.energy = energy;
 
 			// Set weapon's number
-			int index1 = 0;
+			int weaponIndex = 0;
 			foreach (KeyValuePair<string, string[]> data in DM.tableWeapon)
 			{
-				DM.WeaponNum[data.Key] = weaponNum[index1];
-				index1++;
+				DM.WeaponNum[data.Key] = weaponNum[weaponIndex];
+				weaponIndex++;
 				Debug.Log("Device: WeaponNum[" + data.Key + "]: " + DM.weaponNum[data.Key]);
 			}
 
@@ -289,18 +289,18 @@ public class BackGroundManager : SMonoBehaviour<BackGroundManager>
 					// The first listed weapon with stock left is used up and beats the enemy. The
 					// enemy escapes with damage only when the last listed weapon is checked and
 					// also has none.
-					for (int index1 = 0; index1 < weaponkeys.Length; index1++)
+					for (int keyIndex = 0; keyIndex < weaponkeys.Length; keyIndex++)
 					{
-						if (DM.WeaponNum.ContainsKey(weaponkeys[index1]))
+						if (DM.WeaponNum.ContainsKey(weaponkeys[keyIndex]))
 						{
-							if (DM.WeaponNum[weaponkeys[index1]] > 0)
+							if (DM.WeaponNum[weaponkeys[keyIndex]] > 0)
 							{
-								DM.WeaponNum[weaponkeys[index1]]--;
+								DM.WeaponNum[weaponkeys[keyIndex]]--;
 								DM.logID = DM.PushEnemyLog(nowName, status[1], 0, 0);
 								DM.BreakEnemyOnBack();
 								break;
 							}
-							else if (index1 != weaponkeys.Length - 1)
+							else if (keyIndex != weaponkeys.Length - 1)
 							{
 								continue;
 							}
