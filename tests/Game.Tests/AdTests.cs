@@ -3,7 +3,7 @@ using Xunit;
 using static GameRun;
 
 /// <summary>
-/// Job 6: ads.
+/// Ads.
 /// </summary>
 public class AdTests
 {

@@ -8,7 +8,7 @@ using Xunit;
 using static GameRun;
 
 /// <summary>
-/// Jobs 4 and 5: background catch-up, energy and rebirth.
+/// Background catch-up, energy and rebirth.
 /// </summary>
 public class BackGroundTests
 {

@@ -5,7 +5,7 @@ using Xunit;
 using static GameRun;
 
 /// <summary>
-/// Jobs 11 to 14: screens, sprites, sound, indicator and title.
+/// Screens, sprites, sound, indicator and title.
 /// </summary>
 public class ScreenTests
 {

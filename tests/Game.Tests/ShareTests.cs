@@ -10,7 +10,7 @@ using Xunit;
 using static GameRun;
 
 /// <summary>
-/// Jobs 7 to 10: reward wall, share, review and screenshot.
+/// Reward wall, share, review and screenshot.
 /// </summary>
 public class ShareTests
 {

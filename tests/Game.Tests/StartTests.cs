@@ -5,7 +5,7 @@ using Xunit;
 using static GameRun;
 
 /// <summary>
-/// Jobs 1 to 3: start and load, production, save and load.
+/// Start and load, production, save and load.
 /// </summary>
 public class StartTests
 {
